@@ -6,7 +6,7 @@ using UnityEngine;
 /// delay, and MyUpdate performs the jumps. hardnessLevel (0 to 100) makes it react faster and take
 /// good routes more often.
 /// </summary>
-public class AIPlayerNew : MonoBehaviour
+public class AIPlayerNew : MonoBehaviour, IStopControl
 {
     public float reactionFreezeTime;
     public float climbingReactionFreezeTime;
@@ -65,6 +65,13 @@ public class AIPlayerNew : MonoBehaviour
         onUpdate = false;
         isClimbingUp = false;
         isDoubleJumpActive = false;
+    }
+
+    public void StopControl()
+    {
+        ResetValues();
+        CancelInvoke("PlayerJump");
+        player.SetDoubleJump(false);
     }
 
     /// <summary>

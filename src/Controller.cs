@@ -1071,7 +1071,7 @@ public class Controller : MonoBehaviour
             else
                 DisableRankMarks();
         }
-        else if (gameMode == GameMode.battleMode)
+        else if (gameMode == GameMode.battleRoyale)
         {
             if (rank == 1 && ShowIndicator())
             {

@@ -1,0 +1,5 @@
+public enum CoinType
+{
+    Normal,
+    Bonus
+}

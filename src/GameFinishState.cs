@@ -1,0 +1,6 @@
+public enum GameFinishState
+{
+    Failed,
+    LevelCompleted,
+    SeasonCompleted
+}

@@ -1,0 +1,6 @@
+public enum LevelGoldType
+{
+    None,
+    Normal,
+    Bonus
+}

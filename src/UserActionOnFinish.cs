@@ -1,0 +1,7 @@
+public enum UserActionOnFinish
+{
+    Exit,
+    TryAgain,
+    CompleteSeason,
+    NextLevel
+}
