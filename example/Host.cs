@@ -118,13 +118,14 @@ public static class Host
     }
 
     /// <summary>
-    /// The screen as text: each active text on the canvas, then each racing runner.
+    /// The screen as text: each active text on the canvas that can be seen, then each racing
+    /// runner.
     /// </summary>
     public static void Show()
     {
         foreach (var text in SceneBuilder.Canvas.GetComponentsInChildren<TMP_Text>())
         {
-            if (!string.IsNullOrEmpty(text.text))
+            if (!string.IsNullOrEmpty(text.text) && text.transform.lossyScale.x > 0)
                 Console.WriteLine(text.gameObject.name + ": " + text.text);
         }
 

@@ -284,7 +284,7 @@ public static class SceneBuilder
         var airBoots = Child<AirBootsPlatform>("airBoots", level.transform);
         airBoots.transform.position = new Vector3(TrackLength * 0.8f, 0, 0);
         Trigger(airBoots.gameObject, new Vector3(4, 3, 10));
-        Set(airBoots, "airForce", 20f);
+        Set(airBoots, "airForce", 40f);
         Set(airBoots, "forceAcceleration", 40f);
         Set(airBoots, "maxAirForce", 60f);
 
@@ -504,6 +504,11 @@ public static class SceneBuilder
         language.finalLapText = Text("finalLapText", finalLap.transform);
         language.finalLapTextUnderlay = Text("finalLapTextUnderlay", language.finalLapText.transform);
         finalLap.finalLapTextForeign = language.finalLapText.transform;
+        // The final-lap text is authored popped down; its animation scales it up.
+        foreach (var part in finalLap.letters.Append(finalLap.finalLapTextForeign))
+        {
+            part.localScale = Vector3.zero;
+        }
         finalLap.animationCurve = Linear();
         panel.finalLapTextAnim = finalLap;
 
