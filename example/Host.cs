@@ -123,10 +123,11 @@ public static class Host
     /// </summary>
     public static void Show()
     {
-        foreach (var text in SceneBuilder.Canvas.GetComponentsInChildren<TMP_Text>())
+        foreach (var component in SceneBuilder.Canvas.GetComponentsInChildren<Component>())
         {
-            if (!string.IsNullOrEmpty(text.text) && text.transform.lossyScale.x > 0)
-                Console.WriteLine(text.gameObject.name + ": " + text.text);
+            string text = (component as TMP_Text)?.text ?? (component as TMP_InputField)?.text;
+            if (!string.IsNullOrEmpty(text) && component.transform.lossyScale.x > 0)
+                Console.WriteLine(component.gameObject.name + ": " + text);
         }
 
         foreach (var runner in GameManager.Instance.players.Where(p => p.PlayerIsActive()))
