@@ -53,8 +53,10 @@ namespace UnityEngine.UI
         }
     }
 
+    /// <summary>
+    /// A type only: TimerTalbelix holds one and nothing reads it.
+    /// </summary>
     public class Text : MaskableGraphic
     {
-        public string text { get; set; } = "";
     }
 }
