@@ -410,7 +410,7 @@ public class JobTests : GameTest
         Run("click seasonCompletedButton", "click newMapOkButton", "click recordButton");
         var rows = RecordRows();
         Assert.Equal(3, rows.Length);
-        Assert.Equal((2, "15.50 - -"), (rows[2].mapID, $"{rows[2].worldRecordSecond.text} {rows[2].personalRecordSecond.text} {rows[2].percentage.text}"));
+        Assert.Equal((2, "Map 3 15.50 - -"), (rows[2].mapID, Row(rows[2])));
     }
 
     [Fact]

@@ -188,7 +188,7 @@ namespace GameUI
             {
                 GameObject go = Instantiate(recordItemPrefab);
                 RecordMapItem item = go.GetComponent<RecordMapItem>();
-                item.SetItem(0, seasonLastMapID, (seasonLastMapID >= mapSprites.Count) ? null : mapSprites[seasonLastMapID], true, activeMapSprite);
+                item.SetItem(recordItemList.Count, seasonLastMapID, (seasonLastMapID >= mapSprites.Count) ? null : mapSprites[seasonLastMapID], true, activeMapSprite);
                 go.transform.SetParent(gridParent);
                 go.gameObject.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
                 go.transform.localScale = Vector3.one;
