@@ -282,7 +282,8 @@ public class GameManager : MonoBehaviour
         else
             lapCount = fixedLapCount;
 
-        if (raceNames.Count < playerCount)
+        // Bonus and record runs are solo and skip the search that names the runners.
+        if (isBonusMode || isRecordMode)
             raceNames = new List<string> { GetPlayerName() };
 
         finishedPlayers.Clear();
