@@ -67,7 +67,7 @@ public static class Host
                 field.onEndEdit.Invoke(field.text);
                 break;
             case "call" when words.Length >= 3:
-                if (!Call(words[1], words[2], words.Length > 3 ? words[3] : null))
+                if (!Call(words[1], words[2], words.Length > 3 ? words[3].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0]))
                     return;
                 break;
             case "show":
@@ -82,33 +82,80 @@ public static class Host
     }
 
     /// <summary>
-    /// What a control wired in the scene does: METHOD on the object or one of its components.
+    /// What a control wired in the scene does: METHOD on the object or one of its components, or,
+    /// when no object has the name, the public static METHOD of the game's class NAME, as an
+    /// outside callback would. Prints what it returns.
     /// </summary>
-    private static bool Call(string name, string methodName, string argument)
+    private static bool Call(string name, string methodName, string[] arguments)
     {
         var target = Find(name, true);
-        if (target == null)
+        var gameClass = typeof(GameManager).Assembly.GetTypes().FirstOrDefault(t => t.Name == name);
+        if (target == null && gameClass == null)
         {
             Console.WriteLine("no object named " + name);
             return false;
         }
 
-        foreach (var owner in new object[] { target }.Concat(target.GetComponents<Component>()))
+        var owners = target != null ? new object[] { target }.Concat(target.GetComponents<Component>()) : new object[] { null };
+        var flags = target != null ? BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance : BindingFlags.Public | BindingFlags.Static;
+        foreach (var owner in owners)
         {
-            var method = owner.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == (argument == null ? 0 : 1));
+            var method = (owner?.GetType() ?? gameClass).GetMethods(flags)
+                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == arguments.Length);
             if (method == null)
                 continue;
 
-            object[] arguments = argument == null
-                ? new object[0]
-                : new[] { Convert.ChangeType(argument, method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
-            method.Invoke(owner, arguments);
+            object[] values;
+            try
+            {
+                values = method.GetParameters().Select((parameter, i) => Argument(arguments[i], parameter.ParameterType)).ToArray();
+            }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+            {
+                Console.WriteLine("cannot pass " + string.Join(" ", arguments) + " to " + methodName);
+                return false;
+            }
+
+            object result = method.Invoke(owner, values);
+            if (method.ReturnType != typeof(void))
+                Console.WriteLine(Describe(result));
             return true;
         }
 
         Console.WriteLine("no method " + methodName + " on " + name);
         return false;
+    }
+
+    /// <summary>
+    /// A typed argument: a Vector3 written x,y,z, else a bool, number or string.
+    /// </summary>
+    private static object Argument(string text, Type type)
+    {
+        if (type != typeof(Vector3))
+            return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+
+        float[] parts = text.Split(',').Select(part => float.Parse(part, CultureInfo.InvariantCulture)).ToArray();
+        if (parts.Length != 3)
+            throw new FormatException();
+        return new Vector3(parts[0], parts[1], parts[2]);
+    }
+
+    /// <summary>
+    /// A number or text as it is, an object as its public fields: name value, in one line.
+    /// </summary>
+    private static string Describe(object value)
+    {
+        switch (value)
+        {
+            case null:
+                return "null";
+            case float number:
+                return number.ToString("0.##", CultureInfo.InvariantCulture);
+            case IConvertible _:
+                return Convert.ToString(value, CultureInfo.InvariantCulture);
+            default:
+                return string.Join(" ", value.GetType().GetFields().Select(f => f.Name + " " + Describe(f.GetValue(value))));
+        }
     }
 
     public static GameObject Find(string name, bool includeInactive)
@@ -118,8 +165,8 @@ public static class Host
     }
 
     /// <summary>
-    /// The screen as text: each active text on the canvas that can be seen, then each racing
-    /// runner.
+    /// The screen as text: each active text on the canvas that can be seen, the background plane,
+    /// the ground, each swing, then each racing runner.
     /// </summary>
     public static void Show()
     {
@@ -128,6 +175,19 @@ public static class Host
             string text = (component as TMP_Text)?.text ?? (component as TMP_InputField)?.text;
             if (!string.IsNullOrEmpty(text) && component.transform.lossyScale.x > 0)
                 Console.WriteLine(component.gameObject.name + ": " + text);
+        }
+
+        var themes = ThemeManager.instance;
+        foreach (var plane in new[] { themes.bgPlaneTileTexture, themes.bgPlaneOneColor, themes.bgPlaneGradinet }.Where(p => p.activeSelf))
+            Console.WriteLine("background " + plane.name);
+        Console.WriteLine("ground " + (FirebaseController.NewTheme
+            ? "#" + ColorUtility.ToHtmlStringRGB(themes.newGroundMaterial.color)
+            : themes.groundMaterial.mainTexture?.name));
+
+        foreach (var swing in UnityEngine.Object.FindObjectsOfType<SwingRotate>())
+        {
+            float angle = swing.transform.eulerAngles.z;
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "swing {0} angle {1:0.0}", swing.name, angle > 180 ? angle - 360 : angle));
         }
 
         foreach (var runner in GameManager.Instance.players.Where(p => p.PlayerIsActive()))

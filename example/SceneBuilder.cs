@@ -50,10 +50,11 @@ public static class SceneBuilder
 
         var skins = Textures("skin", 6);
         var colors = Textures("color", 6);
-        var tshirts = Textures("tshirt", 3);
+        // The store's t-shirts are some of the AI colour textures, which AI runners never draw while worn.
+        var tshirts = colors.Take(3).ToList();
         var colorPairs = ScriptableObject.CreateInstance<MaterialColorPair>();
-        colorPairs.colors = skins.Concat(colors).Concat(tshirts).Select((texture, i) =>
-            new MatColorPair { texture = texture, color = new Color(i / 15f, 1 - i / 15f, 0.5f) }).ToList();
+        colorPairs.colors = skins.Concat(colors).Select((texture, i) =>
+            new MatColorPair { texture = texture, color = new Color(i / 12f, 1 - i / 12f, 0.5f) }).ToList();
         var skinManager = Root("AiSkinManager").AddComponent<AiSkinManager>();
         Set(skinManager, "aiMaterials", materials.Skip(1).ToList());
         Set(skinManager, "skins", skins);
@@ -79,7 +80,7 @@ public static class SceneBuilder
             .Select(id => new MapWorldRecordData { mapID = id, worldRecord = 14f + id * 0.5f }).ToList();
 
         gameManager.levels = Enumerable.Range(1, 3).Select(i => LevelPrefab("Map" + i)).ToList();
-        gameManager.marketingLevels = new List<Level> { LevelPrefab("MarketingMap1") };
+        gameManager.marketingLevels = new List<Level> { LevelPrefab("MarketingMap1"), LevelPrefab("MarketingMap2") };
         gameManager.mapList = new List<int> { 1, 2, 3 };
         gameManager.players = runners;
         gameManager.aiNames = new List<string> { "Bolt", "Dash", "Zip", "Rocket", "Comet", "Blaze", "Flash", "Nova" };
@@ -369,6 +370,11 @@ public static class SceneBuilder
 
     private static void BuildUi(List<Controller> runners, List<Material> materials)
     {
+        // Turned on before the canvas, so the language is picked before any panel asks for a text.
+        var language = Root("MultiLanguageControl").AddComponent<MultiLanguageControl>();
+        language.allFonts = new[] { Languages.EN, Languages.RU, Languages.ZH, Languages.JA, Languages.KO }
+            .Select(Font).ToList();
+
         var canvas = Root("Canvas");
         Canvas = canvas.transform;
         var uiCamera = Child<Camera>("UI Camera", Canvas);
@@ -376,10 +382,6 @@ public static class SceneBuilder
 
         var ui = Root("UiManager").AddComponent<UiManagerNew>();
         ui.uiCamera = uiCamera;
-
-        var language = Root("MultiLanguageControl").AddComponent<MultiLanguageControl>();
-        language.allFonts = new[] { Languages.EN, Languages.RU, Languages.ZH, Languages.JA, Languages.KO }
-            .Select(Font).ToList();
 
         var loading = Child<LoadingPanel>("loadingPanel", Canvas);
         loading.bgColor = loading.gameObject.AddComponent<Image>();

@@ -53,7 +53,6 @@ public class GameManager : MonoBehaviour
 
     private Level currentLevel;
     private int fixedLapCount;
-    private bool marketingLevelsCombined;
     private bool isBonusMode, isRecordMode, waitingForTap;
     private int recordMapIndex, leaderLapCount;
     private List<string> raceNames = new List<string>();
@@ -144,11 +143,7 @@ public class GameManager : MonoBehaviour
 
     public void CombineMarketingLevelsAndNormalLevels()
     {
-        if (marketingLevelsCombined)
-            return;
-
         levels.AddRange(marketingLevels);
-        marketingLevelsCombined = true;
     }
 
     /// <summary>
@@ -370,15 +365,21 @@ public class GameManager : MonoBehaviour
     private void EliminateLastPlayer()
     {
         var livePlayers = activePlayers.FindAll(p => !finishedPlayers.Contains(p));
-        var lastPlayer = livePlayers.OrderBy(p => p.GetPlayerRank()).Last();
 
-        lastPlayer.Die();
-        finishedPlayers.Add(lastPlayer);
+        // The last one left is not out: it wins.
+        if (livePlayers.Count > 1)
+        {
+            var lastPlayer = livePlayers.OrderBy(p => p.GetPlayerRank()).Last();
 
-        if (!lastPlayer.isAIPlayer)
-            PlayerRaceOver(livePlayers.Count);
+            lastPlayer.Die();
+            finishedPlayers.Add(lastPlayer);
 
-        livePlayers.Remove(lastPlayer);
+            if (!lastPlayer.isAIPlayer)
+                PlayerRaceOver(livePlayers.Count);
+
+            livePlayers.Remove(lastPlayer);
+        }
+
         if (livePlayers.Count != 1)
             return;
 

@@ -14,7 +14,10 @@ public class LevelFinish : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        other.GetComponent<Controller>()?.OnLapFinished(this);
+        Controller controller = other.GetComponent<Controller>();
+
+        if (controller != null)
+            controller.OnLapFinished(this);
     }
 
     public bool IsTeleportFinish()

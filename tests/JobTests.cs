@@ -79,18 +79,27 @@ public class JobTests : GameTest
     [Fact]
     public void Job02_Language()
     {
-        foreach (var (lang, font, tap) in new[]
+        foreach (var (lang, font, tap, loading) in new[]
                  {
-                     ("tr_TR.UTF-8", "EN", "Başlamak için dokun"), ("ru_RU.UTF-8", "RU", "Нажмите, чтобы начать"),
-                     ("zh_CN.UTF-8", "ZH", "点击开始"), ("ja_JP.UTF-8", "JA", "タップしてスタート"),
-                     ("ko_KR.UTF-8", "KO", "탭하여 시작"), ("xx_YY.UTF-8", "EN", "Tap to start")
+                     ("tr_TR.UTF-8", "EN", "Başlamak için dokun", "Yükleniyor"), ("ru_RU.UTF-8", "RU", "Нажмите, чтобы начать", "Загрузка"),
+                     ("zh_CN.UTF-8", "ZH", "点击开始", "加载中"), ("ja_JP.UTF-8", "JA", "タップしてスタート", "読み込み中"),
+                     ("ko_KR.UTF-8", "KO", "탭하여 시작", "로딩 중"), ("xx_YY.UTF-8", "EN", "Tap to start", "Loading")
                  })
         {
             Environment.SetEnvironmentVariable("LANG", lang);
-            Assert.Contains("tapToStartText: " + tap + "\n", Start("wait 0.5", "show"));
+            string shown = Start("wait 0.5", "show");
+            Assert.Contains("tapToStartText: " + tap + "\n", shown);
+            Assert.Contains("loadingText: " + loading + ".\n", shown);
             Assert.Equal(font + " font", Find<TMP_Text>("tapToStartText").font.name);
             Assert.Equal(font + " font", Find<TMP_Text>("searchSlotName0").font.name);
         }
+
+        // The Turkish final lap pops its own text, not the English letters.
+        Environment.SetEnvironmentVariable("LANG", "tr_TR.UTF-8");
+        SoloRace();
+        Until(() => Player.GetLapCount() == 2);
+        Assert.Contains("finalLapText: SON TUR\n", Run("wait 0.5", "show"));
+        Assert.Equal(0f, Find<Transform>("finalLapLetter0").localScale.x);
     }
 
     [Fact]
@@ -130,7 +139,7 @@ public class JobTests : GameTest
         var model = Find<StoreModelScript>("storeModel");
         var shown = model.characters.Single(c => c.gameObject.activeSelf);
         Assert.Equal(2, shown.id);
-        Assert.Equal("tshirt1", model.material.mainTexture.name);
+        Assert.Equal("color1", model.material.mainTexture.name);
         Assert.Equal("Dance Tree", shown.GetAnim().CurrentState);
         Assert.Equal(3f, ((Dictionary<string, object>)Field(shown.GetAnim(), "parameters"))["DanceType"]);
 
@@ -156,9 +165,15 @@ public class JobTests : GameTest
         Assert.True(Active("searchingPanel"));
         Assert.Equal("Player", Text("searchSlotName0"));
         Assert.Equal("", Text("searchSlotName1"));
-        var skins = GameManager.Instance.players.Skip(1).Select(p => ((Material)Field(p, "playerMaterial")).mainTexture).ToList();
-        Assert.Equal(4, skins.Where(s => s != null).Distinct().Count());
-        Assert.DoesNotContain(StoreManager.Instance.TshirtInUse(), skins);
+        // Four of six colours each search: the worn one would be drawn two times in three.
+        for (int search = 0; search < 8; search++)
+        {
+            var skins = GameManager.Instance.players.Skip(1).Select(p => ((Material)Field(p, "playerMaterial")).mainTexture).ToList();
+            Assert.Equal(4, skins.Where(s => s != null).Distinct().Count());
+            Assert.DoesNotContain(StoreManager.Instance.TshirtInUse(), skins);
+            if (search < 7)
+                Start("wait 4", "click playButton", "wait 0.1");
+        }
 
         string shown = Run("wait 2.5", "show");
         var names = Enumerable.Range(0, 5).Select(i => Text("searchSlotName" + i)).ToList();
@@ -250,6 +265,10 @@ public class JobTests : GameTest
             Assert.Contains($"rowName{i}: {(i < Out.Count ? Out[i].GetPlayerName() : "?")}\n", shown);
         Assert.Equal(Color.yellow, Find<Image>("leaderboardRow" + (Out.Count - 1)).color);
         Assert.Equal(Color.white, Find<Image>("leaderboardRow0").color);
+        Assert.Equal("1.", Find<LeaderboardItem>("leaderboardRow0").rankText.text);
+        Assert.True(Find<LeaderboardItem>("leaderboardRow0").crownImage.gameObject.activeSelf);
+        // 45 + top padding 5 + four gaps of 10 + five rows of 60.
+        Assert.Equal(390, Find<RectTransform>("leaderboard").sizeDelta.y);
         Assert.Contains("worldRecordSec: 14.5\npersonalRecordTitle: Personal best\npersonalRecordSec: -\npercentageText: -\n", shown);
         Assert.Equal(new[] { "tryAgainButton" },
             new[] { "tryAgainButton", "tryAgainVideoButton", "seasonCompletedButton", "nextMatchButton" }.Where(Active));
@@ -271,7 +290,7 @@ public class JobTests : GameTest
         Assert.False(Out[0].GetCurrentAnim().gameObject.activeSelf);
         Assert.True(Out[0].GetComponentsInChildren<ParticleSystem>().Single(p => p.name == "dieFx").isPlaying);
         var next = Runners.Except(Out).OrderBy(r => r.GetPlayerRank()).Last();
-        Assert.Equal($"<color=#{ColorUtility.ToHtmlStringRGB(next.playerColor)}>{next.GetPlayerName()}</color> is out!", Text("eliminateText"));
+        Assert.Equal($"<color=#{ColorUtility.ToHtmlStringRGB(next.playerColor)}>{next.GetPlayerName()}</color> will be out!", Text("eliminateText"));
 
         Until(() => Active("finishPanel"));
         Assert.Same(Player, Out.Last());
@@ -282,6 +301,15 @@ public class JobTests : GameTest
         Until(() => Out.Count == 5);
         Assert.Equal("Dance", Out[4].GetCurrentAnim().CurrentState);
         Assert.True(Out[4].GetCurrentAnim().gameObject.activeSelf);
+
+        // Alone, the player wins at the first crossing and nobody dies.
+        Start(Solo.Concat(new[] { "call settingsPanel ChangeGameMode true", "click playButton", "wait 1", "tap" }).ToArray());
+        Until(() => Out.Count == 1);
+        Assert.Equal("Dance", Player.GetCurrentAnim().CurrentState);
+        Assert.True(Player.GetCurrentAnim().gameObject.activeSelf);
+        Run("wait 0.1");
+        Assert.True(Active("finishPanel"));
+        Assert.Equal(1, SeasonManager.CurrentStage);
     }
 
     [Fact]
@@ -469,10 +497,14 @@ public class JobTests : GameTest
         try
         {
             string shown = Start("wait 4", "call settingsPanel SetActive true", "call settingsPanel ChangeCameraDistance -20",
-                "call settingsPanel ChangeShadowStatus true", "call settingsPanel GoToNextMarketingMap", "call settingsPanel GoToPrevMarketingMap",
+                "call settingsPanel ChangeShadowStatus true", "call settingsPanel GoToNextMarketingMap",
                 "call settingsPanel ChangeBG", "call settingsPanel ChangeBG", "call settingsPanel ChangeOldTheme true",
                 "call settingsPanel ChangeTheme", "show");
-            Assert.Contains("distanceText: Camera distance: -20\naiLevelText: AI Level: 10\nmarketingMapText: Map 1\n", shown);
+            Assert.Contains("distanceText: Camera distance: -20\naiLevelText: AI Level: 10\nmarketingMapText: Map 2\n", shown);
+            Assert.Contains("background bgPlaneOneColor\nground ground1\n", shown);
+            // Next wraps to the first map; previous stops there.
+            Assert.Contains("marketingMapText: Map 1\n", Run("call settingsPanel GoToNextMarketingMap", "show"));
+            Run("call settingsPanel GoToPrevMarketingMap", "call settingsPanel GoToNextMarketingMap");
             Assert.Equal(-20f, Find<Camera>("Main Camera").transform.position.z);
             Assert.Equal(LightShadows.Soft, Find<Light>("Directional Light").shadows);
             var themes = ThemeManager.instance;
@@ -485,7 +517,7 @@ public class JobTests : GameTest
                 "call settingsPanel ChangeCustomMarketingMapStatus true", "call settingsPanel ChangeIndicatorStatus true",
                 "click playButton", "wait 1", "tap", "wait 0.5");
             Assert.Equal(GameManager.GameMode.fixedLap, GameManager.Instance.gameMode);
-            Assert.Equal("MarketingMap1(Clone)", UnityEngine.Object.FindObjectsOfType<Level>().Single().name);
+            Assert.Equal("MarketingMap2(Clone)", UnityEngine.Object.FindObjectsOfType<Level>().Single().name);
             Assert.True(UnityEngine.Object.FindObjectsOfType<Level>().Single().props.activeSelf);
             Assert.Single(Runners);
             Assert.True(Wears(Player, "crown"));
@@ -499,14 +531,12 @@ public class JobTests : GameTest
     [Fact]
     public void Job21_Themes()
     {
-        Start("wait 4");
+        string shown = Start("wait 4", "show");
         var themes = ThemeManager.instance;
-        Color Ground() => themes.newGroundMaterial.color;
+        string Ground(int theme) => "ground #" + ColorUtility.ToHtmlStringRGB(themes.newThemes[theme].groundColor) + "\n";
         bool[] Planes() => new[] { themes.bgPlaneTileTexture.activeSelf, themes.bgPlaneOneColor.activeSelf, themes.bgPlaneGradinet.activeSelf };
-        Assert.Equal(themes.newThemes[0].groundColor, Ground());
-        Assert.Equal(new[] { true, false, false }, Planes());
-        Run("click playButton", "wait 3");
-        Assert.Equal(themes.newThemes[1].groundColor, Ground());
+        Assert.Contains("background bgPlaneTileTexture\n" + Ground(0), shown);
+        Assert.Contains(Ground(1), Run("click playButton", "wait 3", "show"));
 
         Run("call ThemeManager ChangeBackgroundType 2");
         Assert.Equal(new[] { false, false, true }, Planes());
@@ -544,6 +574,10 @@ public class JobTests : GameTest
     {
         Start("wait 4", "click playButton", "wait 3");
         var swing = UnityEngine.Object.FindObjectsOfType<SwingRotate>().Single();
+        var first = swing.CalculateStopTime();
+        Assert.Equal(string.Format(CultureInfo.InvariantCulture, "stopAngle {0} stopTime {1:0.##} fullTurnTime {2:0.##}\n",
+            first.stopAngle, first.stopTime, first.fullTurnTime), Run("call swing CalculateStopTime"));
+        Assert.Contains(string.Format(CultureInfo.InvariantCulture, "swing swing angle {0:0.0}\n", Z(swing.transform)), Run("show"));
         var angles = new List<float>();
         for (int i = 0; i < 240; i++, Run("wait 0.0167"))
             angles.Add(Z(swing.transform));
@@ -594,11 +628,9 @@ public class JobTests : GameTest
     [Fact]
     public void Job25_AdTracking()
     {
-        var log = new StringWriter();
-        Console.SetOut(log);
-        Tracker.TrackInterstitialsClicked();
-        Tracker.TrackRewardedVideoClicked();
-        Assert.Equal("Adjust event: ADJUST_EVENT_TOKEN_INTERSTITIAL_CLICKED\nAdjust event: ADJUST_EVENT_TOKEN_REWARDED_CLICKED\n", log.ToString());
+        Start();
+        Assert.Equal("Adjust event: ADJUST_EVENT_TOKEN_INTERSTITIAL_CLICKED\nAdjust event: ADJUST_EVENT_TOKEN_REWARDED_CLICKED\n",
+            Run("call Tracker TrackInterstitialsClicked", "call Tracker TrackRewardedVideoClicked"));
     }
 
     [Fact]
@@ -606,17 +638,15 @@ public class JobTests : GameTest
     {
         SoloRace("wait 1");
         var body = Player.GetRigidbody();
-        Player.ApplyAreaForce(1.5f, 2f, false);
-        Player.ApplyAreaForce(1.5f, 2f, false);
-        Run("wait 1");
+        Run("call Player ApplyAreaForce 1.5 2 false", "call Player ApplyAreaForce 1.5 2 false", "wait 1");
         Assert.InRange(body.velocity.x, 14f, 15.01f);
         Assert.Equal(24f, Player.GetJumpPower());
         Player.ResetAreaForce();
         Assert.Equal((1f, 12f), (Player.GetSpeedMultiplier(), Player.GetJumpPower()));
 
-        Player.TrampolineJump(Vector3.up * 15);
-        Player.DisableMoveForce();
-        Assert.Equal(15f, body.velocity.y);
+        Assert.Equal("cannot pass 0,15 to TrampolineJump\n", Run("call Player TrampolineJump 0,15"));
+        Run("call Player TrampolineJump 0,15,0", "call Player DisableMoveForce");
+        Assert.InRange(body.velocity.y, 13f, 15f);
         Assert.Equal("Jump Start", Player.GetCurrentAnim().CurrentState);
         Run("wait 0.3");
         Assert.True(Player.transform.position.y > 2 && Player.moveForceDisabled);

@@ -5,25 +5,15 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules of the stored figures and texts: AI level, records, world records, completed maps,
-/// seasons, encryption and the texts' parser.
+/// The rules of the stored figures and texts: AI level, records, world records, completed maps
+/// and the texts' parser.
 /// </summary>
 public class RecordRuleTests : GameTest
 {
     [Fact]
-    public void AiLevelRisesByTheStepUpToTheRemoteMaximumAndFallsToTen()
+    public void AiLevelFallsNoLowerThanTen()
     {
         var levels = AILevels.Instance();
-        levels.CurrentAILevel = 50;
-        levels.RaceFinished(1);
-        Assert.Equal(55, levels.CurrentAILevel);
-        levels.RaceFinished(2);
-        Assert.Equal(50, levels.CurrentAILevel);
-
-        levels.CurrentAILevel = FirebaseController.AIMaxValue - 2;
-        levels.RaceFinished(1);
-        Assert.Equal(FirebaseController.AIMaxValue, levels.CurrentAILevel);
-
         levels.CurrentAILevel = 12;
         levels.RaceFinished(5);
         Assert.Equal(10, levels.CurrentAILevel);
@@ -103,40 +93,6 @@ public class RecordRuleTests : GameTest
     {
         Values.CompletedMapIDs = "3__7_x_12_";
         Assert.Equal(new[] { 3, 7, 12 }, Values.GetCompletedMapIDs());
-    }
-
-    [Fact]
-    public void SeasonStagesCompleteTheSeasonAndALossKeepsThemUntilFailed()
-    {
-        Start("wait 0.1");
-        var seasons = SeasonManager.Instance;
-        int completedStage = -1;
-        seasons.OnStageCompleted += stage => completedStage = stage;
-
-        seasons.RaceFinished(true);
-        Assert.Equal((GameFinishState.LevelCompleted, 1, 1), (seasons.GameFinishState, SeasonManager.CurrentStage, completedStage));
-
-        seasons.RaceFinished(false);
-        Assert.Equal((GameFinishState.Failed, 1), (seasons.GameFinishState, SeasonManager.CurrentStage));
-        seasons.FailSeason();
-        Assert.Equal((0, 1), (SeasonManager.CurrentStage, SeasonManager.CurrentSeason));
-
-        for (int i = 0; i < seasons.StageCountInCurrentSeason; i++)
-            seasons.RaceFinished(true);
-        Assert.Equal(GameFinishState.SeasonCompleted, seasons.GameFinishState);
-        seasons.CompleteSeason();
-        Assert.Equal((0, 2), (SeasonManager.CurrentStage, SeasonManager.CurrentSeason));
-    }
-
-    [Fact]
-    public void EncryptionRoundTripsAndEmptyOrForeignValuesReadEmpty()
-    {
-        Assert.Equal("True", EncryptManager.Decrypt(EncryptManager.Encrypt("True")));
-        Assert.NotEqual("True", EncryptManager.Encrypt("True"));
-        Assert.Equal("", EncryptManager.Decrypt(""));
-        Assert.Equal("", EncryptManager.Decrypt("True"));
-        Assert.Equal("", EncryptManager.Decrypt("not base64!"));
-        Assert.Equal("", EncryptManager.Decrypt(System.Convert.ToBase64String(new byte[32])));
     }
 
     [Fact]

@@ -231,7 +231,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The coroutine phase after Update: yield null, WaitForSeconds, a Coroutine.</summary>
+        /// <summary>The coroutine phase after Update: yield null, WaitForSeconds.</summary>
         private static bool Ready(Coroutine c)
         {
             if (c.frame >= frame)
@@ -240,8 +240,6 @@ namespace UnityEngine
             {
                 case WaitForSeconds _:
                     return time >= c.resumeAt - 1e-9;
-                case Coroutine other:
-                    return other.done;
                 case WaitForFixedUpdate _:
                 case WaitForEndOfFrame _:
                     return false;

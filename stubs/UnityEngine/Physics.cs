@@ -10,19 +10,11 @@ namespace UnityEngine
 
         private static HashSet<(Rigidbody body, BoxCollider box)> inside = new HashSet<(Rigidbody, BoxCollider)>();
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = -5) =>
-            Raycast(origin, direction, out _, maxDistance, layerMask);
-
         /// <summary>Only the ground plane y = 0 is ever hit, by a downward ray that reaches it.</summary>
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -5)
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = -5)
         {
-            hitInfo = default;
             var d = direction.normalized;
-            if (d.y >= 0 || origin.y < 0 || origin.y / -d.y > maxDistance)
-                return false;
-            hitInfo.distance = origin.y / -d.y;
-            hitInfo.point = origin + d * hitInfo.distance;
-            return true;
+            return d.y < 0 && origin.y >= 0 && origin.y / -d.y <= maxDistance;
         }
 
         /// <summary>
@@ -106,13 +98,6 @@ namespace UnityEngine
         }
     }
 
-    public struct RaycastHit
-    {
-        public Vector3 point { get; internal set; }
-
-        public float distance { get; internal set; }
-    }
-
     public struct LayerMask
     {
         public int value { get; set; }
@@ -140,34 +125,23 @@ namespace UnityEngine
     {
         public Vector3 velocity { get; set; }
 
-        public float mass { get; set; } = 1f;
-
         public bool useGravity { get; set; } = true;
 
         public bool isKinematic { get; set; }
 
         public CollisionDetectionMode collisionDetectionMode { get; set; }
 
-        /// <summary>Changes the velocity at once; a kinematic body ignores forces.</summary>
+        /// <summary>
+        /// Changes the velocity at once, every body weighing one; a kinematic body ignores forces.
+        /// </summary>
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             if (isKinematic)
                 return;
-            switch (mode)
-            {
-                case ForceMode.Force:
-                    velocity += force / mass * Time.fixedDeltaTime;
-                    break;
-                case ForceMode.Acceleration:
-                    velocity += force * Time.fixedDeltaTime;
-                    break;
-                case ForceMode.Impulse:
-                    velocity += force / mass;
-                    break;
-                case ForceMode.VelocityChange:
-                    velocity += force;
-                    break;
-            }
+            if (mode == ForceMode.Force || mode == ForceMode.Acceleration)
+                velocity += force * Time.fixedDeltaTime;
+            else
+                velocity += force;
         }
 
         public void MovePosition(Vector3 position) => transform.position = position;
