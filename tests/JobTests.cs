@@ -165,15 +165,7 @@ public class JobTests : GameTest
         Assert.True(Active("searchingPanel"));
         Assert.Equal("Player", Text("searchSlotName0"));
         Assert.Equal("", Text("searchSlotName1"));
-        // Four of six colours each search: the worn one would be drawn two times in three.
-        for (int search = 0; search < 8; search++)
-        {
-            var skins = GameManager.Instance.players.Skip(1).Select(p => ((Material)Field(p, "playerMaterial")).mainTexture).ToList();
-            Assert.Equal(4, skins.Where(s => s != null).Distinct().Count());
-            Assert.DoesNotContain(StoreManager.Instance.TshirtInUse(), skins);
-            if (search < 7)
-                Start("wait 4", "click playButton", "wait 0.1");
-        }
+        AssertAiSkins();
 
         string shown = Run("wait 2.5", "show");
         var names = Enumerable.Range(0, 5).Select(i => Text("searchSlotName" + i)).ToList();
@@ -185,6 +177,20 @@ public class JobTests : GameTest
         var level = UnityEngine.Object.FindObjectsOfType<Level>().Single();
         Assert.All(Runners, r => Assert.Equal(level.GetStartPosition(), r.transform.position));
         Assert.Contains("tapToStartText: Tap to start", shown);
+
+        // Four of six colours each search: the worn one would be drawn two times in three.
+        for (int search = 0; search < 8; search++)
+        {
+            Run("call GameManager StartSearching");
+            AssertAiSkins();
+        }
+    }
+
+    private static void AssertAiSkins()
+    {
+        var skins = GameManager.Instance.players.Skip(1).Select(p => ((Material)Field(p, "playerMaterial")).mainTexture).ToList();
+        Assert.Equal(4, skins.Where(s => s != null).Distinct().Count());
+        Assert.DoesNotContain(StoreManager.Instance.TshirtInUse(), skins);
     }
 
     [Fact]

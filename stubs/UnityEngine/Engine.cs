@@ -340,14 +340,17 @@ namespace UnityEngine
                 obj.destroyed = true;
         }
 
-        /// <summary>SceneManager.LoadScene: every scene object goes at once.</summary>
+        /// <summary>
+        /// SceneManager.LoadScene: every scene object goes at once, and the scene's prefabs are let
+        /// go, as the scene's builder makes them anew.
+        /// </summary>
         internal static void DestroyScene()
         {
             foreach (var go in objects.ToArray())
                 if (go.transform.parent is null && go.InScene)
                     DestroyNow(go);
             toDestroy.Clear();
-            objects.RemoveAll(go => go.destroyed);
+            objects.RemoveAll(go => go.destroyed || !go.InScene);
             behaviours.RemoveAll(b => b.destroyed);
             levelLoadTime = time;
         }
