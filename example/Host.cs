@@ -89,7 +89,7 @@ public static class Host
     private static bool Call(string name, string methodName, string[] arguments)
     {
         var target = Find(name, true);
-        var gameClass = typeof(GameManager).Assembly.GetTypes().FirstOrDefault(t => t.Name == name);
+        var gameClass = target == null ? typeof(GameManager).Assembly.GetTypes().FirstOrDefault(t => t.Name == name) : null;
         if (target == null && gameClass == null)
         {
             Console.WriteLine("no object named " + name);
