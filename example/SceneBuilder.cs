@@ -311,7 +311,6 @@ public static class SceneBuilder
         var path = Child<CoinPath>("coinPath", holder.transform);
         path.gameObject.AddComponent<SplineComputer>().points = new[] { new Vector3(from, 0.5f, 0), new Vector3(to, 0.5f, 0) };
         Set(path, "coinType", type);
-        Set(path, "coinDisance", 3f);
         return holder;
     }
 

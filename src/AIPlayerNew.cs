@@ -42,6 +42,11 @@ public class AIPlayerNew : MonoBehaviour, IStopControl
         isDebug = false;
     }
 
+    void OnDestroy()
+    {
+        GameManager.GameStartedEvent -= GameManager_GameStartedEvent;
+    }
+
     void GameManager_GameStartedEvent(Level obj)
     {
         ResetValues();

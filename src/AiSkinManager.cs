@@ -30,6 +30,12 @@ public class AiSkinManager : MonoBehaviour
         GameManager.StartSearchingEvent += GameManager_StartSearchingEvent;
     }
 
+    void OnDestroy()
+    {
+        GameManager.LevelCreatedEvent -= OnLevelCreate;
+        GameManager.StartSearchingEvent -= GameManager_StartSearchingEvent;
+    }
+
     void OnLevelCreate(Level newLevel)
     {
     }

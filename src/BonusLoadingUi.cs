@@ -128,9 +128,9 @@ public class BonusLoadingUi : MonoBehaviour
         // The authored position is the destination. The start is 1.1 orthographic half-heights
         // below this object, just off the bottom of the view when this object is centred.
         var endPos = levelText.position;
-        levelText.position = transform.position - UiManagerNew.Instance.uiCamera.orthographicSize * 1.1f * Vector3.up;
-        // Both variants start from the same spot because startValue reads levelText.position.
-        levelTextForeign.position = levelText.position;
+        var startPos = transform.position - UiManagerNew.Instance.uiCamera.orthographicSize * 1.1f * Vector3.up;
+        // Only the variant that is shown is moved there, so the other keeps its authored position.
+        (_isCurrentLanguageEnglish ? levelText : levelTextForeign).position = startPos;
 
         var animScript = gameObject.AddComponent<AnimationScript>();
         animScript.animationCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
@@ -146,7 +146,7 @@ public class BonusLoadingUi : MonoBehaviour
                 transform =_isCurrentLanguageEnglish?levelText:levelTextForeign,
                 animationType = AnimationType.Move,
                 localSpace = false,
-                startValue = levelText.position,
+                startValue = startPos,
                 destValue = endPos,
                 delayOnStart = _isCurrentLanguageEnglish ? 4 : 1.5f
             }

@@ -12,7 +12,7 @@ public class CoinPath : MonoBehaviour
     /// World spacing between coins. It must be above 0 for CreatePath to advance along the spline.
     /// </summary>
     [SerializeField]
-    private float coinDisance = 0.0f;
+    private float coinDisance = 3.0f;
     
     void Awake()
     {

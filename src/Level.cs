@@ -92,6 +92,7 @@ public class Level : MonoBehaviour
     {
         isGamePlaying = false;
         GameManager.GameStartedEvent -= OnGameStarted;
+        GameManager.GameFinishedEvent -= GameManager_GameFinishedEvent;
     }
 
     /// <summary>

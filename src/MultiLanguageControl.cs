@@ -25,6 +25,7 @@ public class MultiLanguageControl : MonoBehaviour
 	/// cleared before each reload.
 	/// </summary>
 	private static readonly IDictionary<string, string> _content = new Dictionary<string, string>();
+	private static bool _isContentCreated;
 	
 	public TextMeshProUGUI tapToStartText;
     public TextMeshProUGUI newMapUnlockedText, newMapOkText;
@@ -290,6 +291,7 @@ public class MultiLanguageControl : MonoBehaviour
         }
         
         _content?.Clear();
+        _isContentCreated = true;
 
         // The file is expected to hold a declaration as child 0 and the root as child 1. The
         // root's first child holds the TextKey entries.
@@ -401,9 +403,9 @@ public class MultiLanguageControl : MonoBehaviour
     private IDictionary<string, string> Content { 
 	    get
 	    {
-		    // Texts load lazily the first time they are asked for. If the file yields no keys at
-		    // all, every call reparses it.
-		    if (_content == null || _content.Count == 0)
+		    // Texts load lazily the first time they are asked for. A file that yields no keys for
+		    // the language is not reparsed, as the reparse would refill the labels and ask again.
+		    if (_content == null || !_isContentCreated)
 		    {
 			    CreateContent();
 		    }

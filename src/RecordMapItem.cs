@@ -50,6 +50,7 @@ public class RecordMapItem : MonoBehaviour
         {
             lockImage.gameObject.SetActive(false);
             mapImage.sprite = mapSprite;
+            mapImage.color = Color.white;
         }
         else
         {

@@ -425,6 +425,20 @@ public class JobTests : GameTest
         Run("click bonusExitButton");
         Assert.True(Active("mainPanel"));
         Assert.False(menu.bonusLevelTitle.activeSelf);
+
+        // A Turkish intro leaves the English title where it was, so a later English one brings it up.
+        Environment.SetEnvironmentVariable("LANG", "tr_TR.UTF-8");
+        PlayerPrefs.SetInt("GameCount", 3);
+        Start("wait 4");
+        var levelText = Find<Transform>("levelText");
+        var home = levelText.position;
+        Run("click playButton", "wait 2.5", "tap");
+        Until(() => Active("bonusFinish"));
+        Run("click bonusExitButton");
+        MultiLanguageControl.Instance.ChangeLanguage(Languages.EN);
+        PlayerPrefs.SetInt("GameCount", 3);
+        Run("click playButton", "wait 1.9");
+        Assert.Equal(home, levelText.position);
     }
 
     [Fact]

@@ -118,9 +118,32 @@ public class UiRuleTests : GameTest
         var crossed = new List<int>();
         script.OnAnimationStep(0.55f, crossed.Add);
         script.OnAnimationStep(0f, index => crossed.Add(-1));
+        int finished = 0;
+        script.animations[0].onAnimationFinished = () => finished++;
 
+        // Played once, each rests at its end, having called back once.
         Host.RunFrames(30);
         Assert.Equal(new[] { 0, 1 }, crossed);
         Assert.Equal(Vector3.one, script.transform.localScale);
+        Assert.Equal(1, finished);
+    }
+
+    [Fact]
+    public void TwoPhysicsAnimationsOfOneObjectMoveItsOneBody()
+    {
+        Start();
+        var script = new GameObject("animated").AddComponent<AnimationScript>();
+        script.animationCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+        script.animatePhysics = true;
+        script.speedFactor = 5;
+        script.animations = new List<AnimationData>
+        {
+            new AnimationData { transform = script.transform, animationType = AnimationType.Move, destValue = new Vector3(4, 0, 0) },
+            new AnimationData { transform = script.transform, animationType = AnimationType.Rotate, destValue = new Vector3(0, 0, 90) }
+        };
+
+        Host.RunFrames(30);
+        Assert.Equal((4f, 90f), (script.transform.position.x, script.transform.eulerAngles.z));
+        Assert.True(script.GetComponent<Rigidbody>().isKinematic);
     }
 }

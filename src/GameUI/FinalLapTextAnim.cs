@@ -80,7 +80,7 @@ namespace GameUI
 
             // The last delay is scaled by speed: 9 letters at speed 5 give (9*0.5+0.2)/5 = 0.94 s.
             // The text is reset waitForSecondsToRemoveText after that.
-            float waitTime = _isCurrentLangEnglish? (letters.Count * 0.5f + 0.2f) / animationSpeed: 0.5f / animationSpeed ;
+            float waitTime = _isCurrentLangEnglish? (letters.Count * 0.5f + 0.2f) / animationSpeed: 0.5f / (animationSpeed / 2f) ;
             
             BasicCoroutineHandler.Instance.WaitForSeconds(waitTime + waitForSecondsToRemoveText, () =>
             {

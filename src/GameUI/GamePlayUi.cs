@@ -33,6 +33,11 @@ namespace GameUI
 			GameManager.GoldCountChanged -= OnGoldCountChanged;
 		}
 
+		void OnDestroy()
+		{
+			MapRecordManager.Instance.OnTimeChanged -= Instance_OnTimeChanged;
+		}
+
 		private void OnGoldCountChanged(int goldCount)
 		{
 			goldText.text = goldCount.ToString();
@@ -64,8 +69,8 @@ namespace GameUI
 			if (GameManager.Instance.IsInRecordMode())
 			{
 				timeText.text = "00.00";
-				// Subscribing on each record-mode show can add the handler more than once; the
-				// non-record branch removes one.
+				// Removed first, so a show repeated in record mode keeps one handler.
+				MapRecordManager.Instance.OnTimeChanged -= Instance_OnTimeChanged;
 				MapRecordManager.Instance.OnTimeChanged += Instance_OnTimeChanged;
 			}
 			else

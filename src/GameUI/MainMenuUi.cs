@@ -81,6 +81,11 @@ namespace GameUI
             GameManager.GoldCountChanged -= OnGoldCountChanged;
         }
 
+        void OnDestroy()
+        {
+            GameManager.LoadingFinishedEvent -= GameManager_LoadingFinishedEvent;
+        }
+
         private void OnGoldCountChanged(int goldCount)
         {
             goldText.GetComponent<TMP_Text>().text = goldCount.ToString();

@@ -59,6 +59,11 @@ namespace GameUI
             playAgainButton.onClick.AddListener(() => { AdManager.instance.showInterstitial(() => { Debug.Log($"map id: {mapID}"); GameManager.Instance.StartGameToWorldRecord(mapID); }); });
         }
 
+        private void OnDestroy()
+        {
+            GameManager.LoadingFinishedEvent -= GameManager_LoadingFinishedEvent;
+        }
+
         public void SetNewMapID(int mapID)
         {
             this.mapID = mapID;

@@ -138,7 +138,11 @@ namespace ToolScripts
             _animDistance = destValue - startValue;
             if (animatePhysics)
             {
-                _rigidbody = transform.gameObject.AddComponent<Rigidbody>();
+                // A body already on the object, e.g. from another animation of it, is reused, as
+                // an object holds only one.
+                _rigidbody = transform.GetComponent<Rigidbody>();
+                if (!_rigidbody)
+                    _rigidbody = transform.gameObject.AddComponent<Rigidbody>();
                 _rigidbody.useGravity = false;
                 _rigidbody.isKinematic = true;
             }
@@ -215,9 +219,12 @@ namespace ToolScripts
             {
                 // Time runs 0 to 1 toward destAnimTime; one full pass takes 1/speedFactor seconds,
                 // so speedFactor 2 gives 0.5 s.
+                var previousTime = _animTime;
                 _animTime += timeDelta * (this.destAnimTime == 0 ? -1 : 1);
                 _animTime = Mathf.Clamp(_animTime, 0, 1);
-                if (Mathf.Abs(_animTime - destAnimTime) < Mathf.Epsilon)
+                // Only the step that reaches the end finishes, so a Once animation resting there
+                // calls back once.
+                if (previousTime != _animTime && Mathf.Abs(_animTime - destAnimTime) < Mathf.Epsilon)
                 {
                     FinishAnimation();
                 }
@@ -259,7 +266,8 @@ namespace ToolScripts
                 if (incremental)
                 {
                     //get the current value as start value and the calculate the distance for loop re-start
-                    startValue = new Vector3(destValue.x % 360, destValue.y % 360, destValue.z % 360);
+                    //angles are kept within a turn; moves and scales go on from the end value
+                    startValue = animationType == AnimationType.Rotate ? new Vector3(destValue.x % 360, destValue.y % 360, destValue.z % 360) : destValue;
                     destValue = startValue + _animDistance;
                 }
             }

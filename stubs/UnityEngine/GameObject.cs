@@ -64,6 +64,9 @@ namespace UnityEngine
         /// <summary>On an object that is live, Awake and OnEnable run before this returns.</summary>
         public Component AddComponent(Type componentType)
         {
+            // Like Unity, an object holds one Rigidbody: a second one is not added.
+            if (componentType == typeof(Rigidbody) && GetComponent<Rigidbody>() != null)
+                return null;
             var component = (Component)Activator.CreateInstance(componentType, true);
             component.go = this;
             components.Add(component);
