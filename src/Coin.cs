@@ -16,7 +16,7 @@ public class Coin : MonoBehaviour
         if (controller != null && !controller.isAIPlayer)
         {
             CoinManager.instance.PoolCoin(this);
-            controller.UpdateCointCount();
+            controller.UpdateCoinCount();
         }
     }
 }

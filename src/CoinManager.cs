@@ -11,7 +11,7 @@ public class CoinManager : MonoBehaviour
     private List<Coin> activeCoins = new List<Coin>();
 
     [SerializeField] private List<ParticleSystem> coinCollectedParticles = new List<ParticleSystem>();
-    private int coinColelctedParticleIndex = 0;
+    private int coinCollectedParticleIndex = 0;
     
     public static CoinManager instance;
     public int collectedCoinCountInOneLevel = 0;
@@ -98,14 +98,14 @@ public class CoinManager : MonoBehaviour
     private void CreatePath(CoinPath path)
     {
         double position = 0;
-        float distanceTreshold = path.GetCoinDistance();
-        // A coin goes at the start, then one every distanceTreshold along the spline while the
+        float distanceThreshold = path.GetCoinDistance();
+        // A coin goes at the start, then one every distanceThreshold along the spline while the
         // percent stays below 1. The distance must be positive for the position to advance.
         while (position < 1f) {
             
             Vector3 position3 = path.GetComputer().Evaluate(position).position;
             GetCoin(path.GetPathType()).transform.position = position3;
-            position = path.GetComputer().Travel(position, distanceTreshold, Dreamteck.Splines.Spline.Direction.Forward);
+            position = path.GetComputer().Travel(position, distanceThreshold, Dreamteck.Splines.Spline.Direction.Forward);
         }
     }
     
@@ -116,12 +116,12 @@ public class CoinManager : MonoBehaviour
         
         // The particle systems are used in turn, so fast collections can restart one that is still
         // playing. The list must not be empty.
-        _particleSystem = coinCollectedParticles[coinColelctedParticleIndex % coinCollectedParticles.Count];
+        _particleSystem = coinCollectedParticles[coinCollectedParticleIndex % coinCollectedParticles.Count];
         
         _particleSystem.gameObject.SetActive(true);
         _particleSystem.transform.position = pos;
         _particleSystem.Play();
 
-        coinColelctedParticleIndex++;
+        coinCollectedParticleIndex++;
     }
 }

@@ -45,7 +45,7 @@ public class Controller : MonoBehaviour
 
     private int currentLapCount;
     
-    private int currentCoinCout;
+    private int currentCoinCount;
 
     private int activeCharacterId;
 
@@ -578,7 +578,7 @@ public class Controller : MonoBehaviour
         
         UpdatePlayerPosition();
         speedMultiplier = 1;
-        currentCoinCout = 0;
+        currentCoinCount = 0;
         currentLapCount = 0;
         // Update and FixedUpdate do nothing until OnGameStarted sets this again.
         isGamePlaying = false;
@@ -811,9 +811,9 @@ public class Controller : MonoBehaviour
 
     #endregion
 
-    public void SetLastPlatform(PlatformBase usedPlaftorm)
+    public void SetLastPlatform(PlatformBase usedPlatform)
     {
-        lastPlatform = usedPlaftorm;
+        lastPlatform = usedPlatform;
     }
 
     public void ResetLastPlatform()
@@ -1021,14 +1021,14 @@ public class Controller : MonoBehaviour
         nameField.text = playerNameString;
     }
 
-    public void UpdateCointCount()
+    public void UpdateCoinCount()
     {
-        currentCoinCout++;
+        currentCoinCount++;
     }
 
     public int GetPlayerCoinCount()
     {
-        return currentCoinCout;
+        return currentCoinCount;
     }
 
     public int playerRank = 1;

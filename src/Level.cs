@@ -29,7 +29,7 @@ public class Level : MonoBehaviour
     void Start()
     {
         players = GameManager.Instance.GetActivePlayers();
-        navMesh.InitNavNesh(players, finishPosition.position);
+        navMesh.InitNavMesh(players, finishPosition.position);
         GameManager.GameStartedEvent += OnGameStarted;
         GameManager.GameFinishedEvent += GameManager_GameFinishedEvent;
     }

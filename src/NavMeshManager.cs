@@ -11,7 +11,7 @@ public class NavMeshManager : MonoBehaviour
 
     private Vector3 finishPosition;
 
-    public void InitNavNesh(List<Controller> players, Vector3 finishPosition)
+    public void InitNavMesh(List<Controller> players, Vector3 finishPosition)
     {
         this.players = players;
         this.finishPosition = finishPosition;

@@ -78,7 +78,7 @@ public class SwingRotate : MonoBehaviour
             targetAngle = finishEular.z;
         }
 
-        CalculateFulltime();
+        CalculateFullTurnTime();
         StartCoroutine(Rotate());
     }
 
@@ -157,7 +157,7 @@ public class SwingRotate : MonoBehaviour
     /// </summary>
     public SwingStopData CalculateStopTime()
     {
-        float stopAngle = SwingPart.GetExitDirection().x > 0? GetNegativeStopPosition() : GetPozitiveStopPosition();
+        float stopAngle = SwingPart.GetExitDirection().x > 0? GetNegativeStopPosition() : GetPositiveStopPosition();
         Vector3 currentTransform = transform.eulerAngles;
         int currentDirection = startDirection;
 
@@ -202,7 +202,7 @@ public class SwingRotate : MonoBehaviour
     /// Adds the time of one pass in each direction into fullTurnTime. The field accumulates, so
     /// this must run only once.
     /// </summary>
-    private void CalculateFulltime()
+    private void CalculateFullTurnTime()
     {
         int direction = 0;
         Vector3 eulerAngle = Vector3.zero;
@@ -242,7 +242,7 @@ public class SwingRotate : MonoBehaviour
         return startEular.z < 0f ? startEular.z : finishEular.z;
     }
 
-    private float GetPozitiveStopPosition()
+    private float GetPositiveStopPosition()
     {
         return startEular.z > 0f ? startEular.z : finishEular.z;
     }
