@@ -140,9 +140,9 @@ public class AIPlayerNew : MonoBehaviour, IStopControl
         // always 0. Random.Range accepts the bounds in either order.
         var minValue = 100 - hardnessLevel;
         var maxValue = 100 - Mathf.Min(hardnessLevel + 30, 100);
-        var minStory = Mathf.Lerp(min, max, minValue / 100);
-        var maxStory = Mathf.Lerp(min, max, maxValue / 100);
-        return Random.Range(minStory, maxStory);
+        var minDelay = Mathf.Lerp(min, max, minValue / 100);
+        var maxDelay = Mathf.Lerp(min, max, maxValue / 100);
+        return Random.Range(minDelay, maxDelay);
     }
     
     private float GetNormalJumpDelay() 
@@ -156,9 +156,9 @@ public class AIPlayerNew : MonoBehaviour, IStopControl
         
         var minValue = 100 - hardnessLevel;
         var maxValue = 100 - Mathf.Min(hardnessLevel + 30, 100);
-        var minStory = Mathf.Lerp(min, max, minValue / 100);
-        var maxStory = Mathf.Lerp(min, max, maxValue / 100);
-        return Random.Range(minStory, maxStory);
+        var minDelay = Mathf.Lerp(min, max, minValue / 100);
+        var maxDelay = Mathf.Lerp(min, max, maxValue / 100);
+        return Random.Range(minDelay, maxDelay);
     }
     
     private float GetMinimumNormalJumpDelay() 
@@ -169,9 +169,9 @@ public class AIPlayerNew : MonoBehaviour, IStopControl
         // With hardness at most 100 both bounds are equal, so this returns a fixed value; hardness
         // 40 gives 0.06 s.
         var maxValue = 100 - Mathf.Min(hardnessLevel, 100);
-        var minStory = Mathf.Lerp(min, max, minValue / 100);
-        var maxStory = Mathf.Lerp(min, max, maxValue / 100);
-        return Random.Range(minStory, maxStory);
+        var minDelay = Mathf.Lerp(min, max, minValue / 100);
+        var maxDelay = Mathf.Lerp(min, max, maxValue / 100);
+        return Random.Range(minDelay, maxDelay);
     }
     
     private float GetDoubleJumpFirstDelay() 
@@ -180,9 +180,9 @@ public class AIPlayerNew : MonoBehaviour, IStopControl
         float max = 0.1f;
         var minValue = 100 - hardnessLevel;
         var maxValue = 100 - Mathf.Min(hardnessLevel + 30, 100);
-        var minStory = Mathf.Lerp(min, max, minValue / 100);
-        var maxStory = Mathf.Lerp(min, max, maxValue / 100);
-        return Random.Range(minStory, maxStory);
+        var minDelay = Mathf.Lerp(min, max, minValue / 100);
+        var maxDelay = Mathf.Lerp(min, max, maxValue / 100);
+        return Random.Range(minDelay, maxDelay);
     }
     
     private float GetDoubleJumpDelay() 
@@ -201,9 +201,9 @@ public class AIPlayerNew : MonoBehaviour, IStopControl
         // gives 0.45 to 0.54 s.
         var minValue = hardnessLevel;
         var maxValue = Mathf.Min(hardnessLevel + 30, 100);
-        var minStory = Mathf.Lerp(min, max, minValue / 100);
-        var maxStory = Mathf.Lerp(min, max, maxValue / 100);
-        return Random.Range(minStory, maxStory);
+        var minDelay = Mathf.Lerp(min, max, minValue / 100);
+        var maxDelay = Mathf.Lerp(min, max, maxValue / 100);
+        return Random.Range(minDelay, maxDelay);
     }
     
     private float GetSwingJumpDelay() 
@@ -212,9 +212,9 @@ public class AIPlayerNew : MonoBehaviour, IStopControl
         float max = normalJumpDelayMaxValue;
         var minValue = 100 - hardnessLevel;
         var maxValue = 100 - Mathf.Min(hardnessLevel + 30, 100);
-        var minStory = Mathf.Lerp(min, max, minValue / 100);
-        var maxStory = Mathf.Lerp(min, max, maxValue / 100);
-        return Random.Range(minStory, maxStory);
+        var minDelay = Mathf.Lerp(min, max, minValue / 100);
+        var maxDelay = Mathf.Lerp(min, max, maxValue / 100);
+        return Random.Range(minDelay, maxDelay);
     }
     
     private bool IsUsePerfectWay() 

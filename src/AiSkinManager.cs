@@ -51,36 +51,36 @@ public class AiSkinManager : MonoBehaviour
         var materials = new List<Texture>();
         
         // Each material gets a distinct texture, never the one the player wears. Skin or colour is
-        // chosen per material with chance (GetRandomize() + 1) / 101.
+        // chosen per material with chance (GetSkinChance() + 1) / 101.
         for (int i = 0, len = aiMaterials.Count; i < len; i++)
         {
             var rand = Random.Range(0, 101);
-            if (GetRandomize() >= rand)
+            if (GetSkinChance() >= rand)
             {
-                var isFind = false;
+                var isFound = false;
                 var newTexture = GetRandomSkin();
                 // The loop ends only once an acceptable texture is drawn, so the chosen list must
                 // still hold one that is neither worn nor already picked.
-                while (!isFind)
+                while (!isFound)
                 {
                     if (newTexture != tshirtInUse && !CheckItemInList(materials, newTexture))
                     {
                         materials.Add(newTexture);
-                        isFind = true;
+                        isFound = true;
                     }
                     newTexture = GetRandomSkin();
                 }
             }
             else
             {
-                var isFind = false;
+                var isFound = false;
                 var newTexture = GetRandomColor();
-                while (!isFind)
+                while (!isFound)
                 {
                     if (newTexture != tshirtInUse && !CheckItemInList(materials, newTexture))
                     {
                         materials.Add(newTexture);
-                        isFind = true;
+                        isFound = true;
                     }
                     newTexture = GetRandomColor();
                 }
@@ -96,7 +96,7 @@ public class AiSkinManager : MonoBehaviour
     public int GetCharacterId()
     {
         var rand = Random.Range(0, 101);
-        if (GetRandomize() >= rand)
+        if (GetSkinChance() >= rand)
         {
             // The upper bound is exclusive, so this returns 1 to 3.
             return Random.Range(1, MAXCHARACTERCOUNT);
@@ -107,18 +107,18 @@ public class AiSkinManager : MonoBehaviour
 
     private bool CheckItemInList(List<Texture> list, Texture newTexture)
     {
-        bool b = false;
-        foreach (var found in list)
+        bool isInList = false;
+        foreach (var item in list)
         {
-            if (found == newTexture)
+            if (item == newTexture)
             {
-                b = true;
+                isInList = true;
                 break;
             }
                     
         }
 
-        return b;
+        return isInList;
     }
 
     private Texture GetRandomSkin()
@@ -136,36 +136,36 @@ public class AiSkinManager : MonoBehaviour
     /// <summary>
     /// Seasons below 3 give 0, season 3 gives 10, 4 gives 15, 5 gives 20, and 6 and later give 25.
     /// </summary>
-    private int GetRandomize()
+    private int GetSkinChance()
     {
-        var rand = 0;
+        var chance = 0;
         int season = SeasonManager.CurrentSeason;
         
         if (season < 3)
         {
-            rand = 0;
+            chance = 0;
         }
         else if (season < 4)
         {
-            rand = 10;
+            chance = 10;
         }
         else if (season < 5)
         {
-            rand = 15;
+            chance = 15;
         }
         else if (season < 6)
         {
-            rand = 20;
+            chance = 20;
         }
         else if (season < 7)
         {
-            rand = 25;
+            chance = 25;
         }
         else
         {
-            rand = 25;
+            chance = 25;
         }
 
-        return rand;
+        return chance;
     }
 }

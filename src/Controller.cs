@@ -470,9 +470,9 @@ public class Controller : MonoBehaviour
         Vector3 selfPos = transform.position - Vector3.down * coll.height * 0.5f;
         float raySize = transform.localScale.x / 2 + 0.1f;
 
-        var ray = Physics.Raycast(selfPos, moveDirection, raySize, groundLayerMask);
+        bool isBlocked = Physics.Raycast(selfPos, moveDirection, raySize, groundLayerMask);
         
-        if (ray && playerState == PlayerState.OnGround)
+        if (isBlocked && playerState == PlayerState.OnGround)
         {
             print("stopeed");
             rigid.velocity = Vector3.zero;

@@ -19,10 +19,10 @@ public class LevelInfo
     public int mapID;
     public int playerCount;
 
-    public LevelInfo(int id, int battleLap)
+    public LevelInfo(int id, int playerCount)
     {
         mapID = id;
-        playerCount = battleLap;
+        this.playerCount = playerCount;
     }
 }
 

@@ -140,7 +140,7 @@ public class MultiLanguageControl : MonoBehaviour
     {
 	    // Texts are only refitted when the chosen font asset entry actually changes, so switching
 	    // between languages that share a font skips the scene-wide pass.
-	    TextMeshProFont tempFont = _currentFont;
+	    TextMeshProFont previousFont = _currentFont;
         switch (CurrentLanguage)
         {
 	        case Languages.EN:
@@ -169,7 +169,7 @@ public class MultiLanguageControl : MonoBehaviour
 		        break;
         }
 
-        if(_currentFont != tempFont)
+        if(_currentFont != previousFont)
         {
 	        ChangeFontForAllTextsInScene();
 	        SetStaticLabelTexts();

@@ -158,19 +158,19 @@ public class SwingRotate : MonoBehaviour
     public SwingStopData CalculateStopTime()
     {
         float stopAngle = SwingPart.GetExitDirection().x > 0? GetNegativeStopPosition() : GetPositiveStopPosition();
-        Vector3 currentTransform = transform.eulerAngles;
+        Vector3 currentEuler = transform.eulerAngles;
         int currentDirection = startDirection;
 
         float totalTime = 0f;
 
         if (stopAngle != targetAngle)
         {
-            totalTime += Simulate(currentTransform, targetAngle, currentDirection);
-            currentTransform = new Vector3(0f, 0f, targetAngle);
+            totalTime += Simulate(currentEuler, targetAngle, currentDirection);
+            currentEuler = new Vector3(0f, 0f, targetAngle);
             currentDirection *= -1;
         }
 
-        totalTime += Simulate(currentTransform, stopAngle, currentDirection);
+        totalTime += Simulate(currentEuler, stopAngle, currentDirection);
 
         return new SwingStopData(stopAngle, totalTime, fullTurnTime);
     }
@@ -265,8 +265,8 @@ public class SwingRotate : MonoBehaviour
     /// </summary>
     private Vector3 GetJumpPosition()
     {
-        Vector3 default1 = new Vector3(-0.3f, -0.5f, 0f);            
-        return SwingPart.transform.position + (Quaternion.Euler(0f, 0f, jumpRange * 180f) * default1);
+        Vector3 jumpOffset = new Vector3(-0.3f, -0.5f, 0f);            
+        return SwingPart.transform.position + (Quaternion.Euler(0f, 0f, jumpRange * 180f) * jumpOffset);
     }
 
     List<Vector3> jumpPath = new List<Vector3>();

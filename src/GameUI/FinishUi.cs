@@ -73,7 +73,7 @@ namespace GameUI
 				// as ".5" and 12.30 as "12.3".
 				worldRecordSec.text = GameManager.Instance.worldRecord.GetWorldRecordDataOfMap(GameManager.Instance.currentMapIndex).ToString("###.##");
 				string percentSentence = MultiLanguageControl.Instance.GetText("percentSentence");
-				var potantialFact = GameManager.Instance.worldRecord.GetPercentageOfPersonalRecord(GameManager.Instance.currentMapIndex, timeOfMap);
+				var percentage = GameManager.Instance.worldRecord.GetPercentageOfPersonalRecord(GameManager.Instance.currentMapIndex, timeOfMap);
 
 
 
@@ -88,9 +88,9 @@ namespace GameUI
 				{
 					personalRecordSec.text = timeOfMap.ToString("00.00");
 					if (MultiLanguageControl.Instance.CurrentLanguage != Languages.EN)
-						percentageText.text = percentSentence.Replace("*", potantialFact.ToString("##.##")).Replace("#", timeOfMap.ToString("00.00"));     //score is better than %(X) of records.
+						percentageText.text = percentSentence.Replace("*", percentage.ToString("##.##")).Replace("#", timeOfMap.ToString("00.00"));     //score is better than %(X) of records.
 					else                                                                              
-						percentageText.text = "Your Score is Better Than " + (100 - potantialFact).ToString("##.##") + "% of Racers";
+						percentageText.text = "Your Score is Better Than " + (100 - percentage).ToString("##.##") + "% of Racers";
 				}
 			}
 			else
@@ -170,9 +170,9 @@ namespace GameUI
 			}
 
 			// Only x follows the bar end; the triangle keeps its own y and z.
-			var pos_ = triangle.position;
-			pos_.x = progressBarScript.GetCurrentBarPosition().x;
-			triangle.position = pos_;
+			var position = triangle.position;
+			position.x = progressBarScript.GetCurrentBarPosition().x;
+			triangle.position = position;
 		}
 	}
 }

@@ -178,18 +178,18 @@ namespace GameUI
             VerticalLayoutGroup vlg = gridParent.GetComponent<VerticalLayoutGroup>();
             vlg.enabled = false;
             int seasonLastMapID = GameManager.Instance.GetCurrentMapID();
-            bool isNewMapEndOfSeason = false;
+            bool isMapListed = false;
             for (int i = 0; i < recordItemList.Count; i++)
             {
                 if (recordItemList[i].mapID == seasonLastMapID)
                 {
-                    isNewMapEndOfSeason = true;
+                    isMapListed = true;
                     break;
                 }
             }
             // Adds a row only when the map is not already listed, so a completed season never
             // duplicates a row.
-            if (!isNewMapEndOfSeason)
+            if (!isMapListed)
             {
                 GameObject go = Instantiate(recordItemPrefab);
                 RecordMapItem item = go.GetComponent<RecordMapItem>();

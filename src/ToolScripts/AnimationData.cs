@@ -363,13 +363,13 @@ namespace ToolScripts
             // fires once. A key of 0 never fires, and the window is the same whichever way time is
             // running.
             var prevTime = Mathf.Clamp(currentTime - timeDelta, 0, 1);
-            foreach (var pair in _animationCallback.Keys)
+            foreach (var key in _animationCallback.Keys)
             {
-                if (pair > prevTime && pair <= currentTime)
+                if (key > prevTime && key <= currentTime)
                 {
                     // Called once for each animation whose time crosses the key, and passed that
                     // animation's index.
-                    _animationCallback[pair].Invoke(animIndex);
+                    _animationCallback[key].Invoke(animIndex);
                 }
             }
         }
