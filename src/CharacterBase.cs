@@ -29,12 +29,12 @@ public class CharacterBase : MonoBehaviour
 
     public void SetStepState(bool state)
     {
-        stepFx.gameObject.SetActive(state);
+        stepFx.SetActive(state);
     }
 
     public void SetSlideState(bool state)
     {
-        slideFx.gameObject.SetActive(state);
+        slideFx.SetActive(state);
     }
 
     public void SetRankState(bool state)
@@ -44,12 +44,12 @@ public class CharacterBase : MonoBehaviour
 
     public void SetSkullState(bool state)
     {
-        skull.gameObject.SetActive(state);
+        skull.SetActive(state);
     }
 
     public void SetCrownState(bool state)
     {
-        crown.gameObject.SetActive(state);
+        crown.SetActive(state);
     }
 
     public void SetIconsDirection(Vector3 direction)

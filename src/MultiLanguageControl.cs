@@ -290,7 +290,7 @@ public class MultiLanguageControl : MonoBehaviour
             return;
         }
         
-        _content?.Clear();
+        _content.Clear();
         _isContentCreated = true;
 
         // The file is expected to hold a declaration as child 0 and the root as child 1. The
@@ -366,12 +366,12 @@ public class MultiLanguageControl : MonoBehaviour
         
         finalLapText.text = finalLapTextUnderlay.text = GetText("finalLap");
         loadingBonusText.text = GetText("loading") + "...";
-        loadingBonusTitle.text = loadingBonusTitleUnderlay.text = GetText("bonus"); ;
-        loadingBonusLevelText.text = loadingBonusLevelTextUnderlay.text = GetText("level"); ;
+        loadingBonusTitle.text = loadingBonusTitleUnderlay.text = GetText("bonus");
+        loadingBonusLevelText.text = loadingBonusLevelTextUnderlay.text = GetText("level");
         bonusFinishTitle.text =  bonusFinishTitleUnderlay.text = GetText("bonus");
-        bonusFinishLevelText.text = bonusFinishLevelTextUnderlay.text = GetText("level"); ;
+        bonusFinishLevelText.text = bonusFinishLevelTextUnderlay.text = GetText("level");
         mainMenuBonusText.text = mainMenuBonusTextUnderlay.text = GetText("bonus");
-        mainMenuBonusLevelText.text = mainMenuBonusLevelTextUnderlay.text = GetText("level"); ;
+        mainMenuBonusLevelText.text = mainMenuBonusLevelTextUnderlay.text = GetText("level");
 
         finishUiWorldRecordText.text = GetText("worldRecord");
         finishUiPersonalRecordText.text = GetText("personalRecord");

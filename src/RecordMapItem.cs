@@ -48,13 +48,13 @@ public class RecordMapItem : MonoBehaviour
 
         if (isUnlocked)
         {
-            lockImage.gameObject.SetActive(false);
+            lockImage.SetActive(false);
             mapImage.sprite = mapSprite;
             mapImage.color = Color.white;
         }
         else
         {
-            lockImage.gameObject.SetActive(true);
+            lockImage.SetActive(true);
             mapImage.sprite = null;
             mapImage.color = Color.gray;
         }
@@ -106,7 +106,7 @@ public class RecordMapItem : MonoBehaviour
     public void SetUnlocked(Sprite background, Sprite mapSprite)
     {
         GetComponent<Image>().sprite = background;
-        lockImage.gameObject.SetActive(false);
+        lockImage.SetActive(false);
         mapImage.sprite = mapSprite;
         mapImage.color = Color.white;
         isUnlocked = true;

@@ -122,8 +122,7 @@ public class SwingRotate : MonoBehaviour
     {
         float current = GetZEuler(transform.eulerAngles);
         float max = finishEular.z > 0? finishEular.z : startEular.z;
-        float percent = current / max;
-        return percent * 1f;
+        return current / max;
     }
 
     private float SwingSpeed(Vector3 euler)

@@ -88,14 +88,14 @@ namespace GameUI
 
         private void OnGoldCountChanged(int goldCount)
         {
-            goldText.GetComponent<TMP_Text>().text = goldCount.ToString();
+            goldText.text = goldCount.ToString();
         }
 
         public override void Show(bool value)
         {
             base.Show(value);
 
-            goldText.GetComponent<TMP_Text>().text = GameManager.Instance.GoldCount.ToString();
+            goldText.text = GameManager.Instance.GoldCount.ToString();
 
             CheckForBonusLevel();
 
@@ -114,7 +114,6 @@ namespace GameUI
         /// </summary>
         private int GetUnlockedMapID()
         {
-            var completedSeasonCount = SeasonManager.CurrentSeason;
             var completedMaps = Values.GetCompletedMapIDs();
             var mapList = GameManager.Instance.mapList;
 

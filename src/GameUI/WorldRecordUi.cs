@@ -152,10 +152,10 @@ namespace GameUI
                 // SetParent keeps world placement by default, so position and scale are reset
                 // afterwards to sit inside the grid.
                 go.transform.SetParent(gridParent);
-                go.gameObject.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+                go.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
                 go.transform.localScale = Vector3.one;
                 recordItemList.Add(item);
-                MultiLanguageControl.Instance.ChangeFontsForSelectedTextsInScene(go.gameObject.GetComponentsInChildren<TextMeshProUGUI>());
+                MultiLanguageControl.Instance.ChangeFontsForSelectedTextsInScene(go.GetComponentsInChildren<TextMeshProUGUI>());
             }
 
             // Keeps the season row below every map row after new children are added.
@@ -195,10 +195,10 @@ namespace GameUI
                 RecordMapItem item = go.GetComponent<RecordMapItem>();
                 item.SetItem(recordItemList.Count, seasonLastMapID, (seasonLastMapID >= mapSprites.Count) ? null : mapSprites[seasonLastMapID], true, activeMapSprite);
                 go.transform.SetParent(gridParent);
-                go.gameObject.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+                go.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
                 go.transform.localScale = Vector3.one;
                 recordItemList.Add(item);
-                MultiLanguageControl.Instance.ChangeFontsForSelectedTextsInScene(go.gameObject.GetComponentsInChildren<TextMeshProUGUI>());
+                MultiLanguageControl.Instance.ChangeFontsForSelectedTextsInScene(go.GetComponentsInChildren<TextMeshProUGUI>());
             }
 
             passSeasonItem.SetAsLastSibling();

@@ -220,7 +220,7 @@ namespace ToolScripts
                 // Time runs 0 to 1 toward destAnimTime; one full pass takes 1/speedFactor seconds,
                 // so speedFactor 2 gives 0.5 s.
                 var previousTime = _animTime;
-                _animTime += timeDelta * (this.destAnimTime == 0 ? -1 : 1);
+                _animTime += timeDelta * (destAnimTime == 0 ? -1 : 1);
                 _animTime = Mathf.Clamp(_animTime, 0, 1);
                 // Only the step that reaches the end finishes, so a Once animation resting there
                 // calls back once.
